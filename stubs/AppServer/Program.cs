@@ -9,7 +9,8 @@ using KNmGcxcsBD.ServiceReference;
 
 namespace AppServer
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    // Mono's WCF puts a FaultException's own text in the fault only with exception details on.
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class KNmGcxcsWCF : IKNmGcxcsWCF
     {
         /// <summary>
@@ -44,7 +45,7 @@ namespace AppServer
             pDataOUT = null;
             if (pDataIN == null || pDataIN.Length < 2 || string.IsNullOrEmpty(pDataIN[0] as string) || string.IsNullOrEmpty(pDataIN[1] as string))
             {
-                pStError = "Login refused: user and password are required";
+                pStError = "User and password are required";
                 return 1;
             }
             user = (string)pDataIN[0];
