@@ -68,9 +68,8 @@ namespace KNmGcxcsBD
         {
             Set_Appserver(g_valueA, g_valueB);
 
-            // Throws only when the login returns 1, using the server's error text. A communication
-            // loss or timeout during this login makes ProgramLogin return 0, so no exception is
-            // raised here and the retry that follows runs against the new channel.
+            // Throws when the login returns 1, using the server's error text, or the message of a
+            // communication loss or timeout during this login.
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
@@ -96,24 +95,21 @@ namespace KNmGcxcsBD
                 System.Runtime.InteropServices.COMException excp = new System.Runtime.InteropServices.COMException(ex.Message);
                 throw excp;
             }
-            catch (System.ServiceModel.CommunicationException)
+            catch (System.ServiceModel.CommunicationException ce)
             {
-                // The call is retried only once. An exception thrown in this catch block is not
-                // handled by the sibling catch clauses, so a second failure reaches the caller as
-                // the raw exception.
+                // The server may already have applied the delta before the loss, so it is not sent
+                // again: the channel is rebuilt and logged in for the next call, and the loss is
+                // reported. An exception thrown in this catch block is not handled by the sibling
+                // catch clauses, so a failed reconnect reaches the caller as the raw exception.
                 InicializaServer();
 
-                object objeto = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (objeto == null) return DBNull.Value; else return objeto;
+                throw new System.Runtime.InteropServices.COMException(ce.GetType().FullName + Message);
             }
-            catch (TimeoutException)
+            catch (TimeoutException te)
             {
                 InicializaServer();
 
-
-                object objeto = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (objeto == null) return DBNull.Value; else return objeto;
+                throw new System.Runtime.InteropServices.COMException(te.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -363,18 +359,18 @@ namespace KNmGcxcsBD
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                // On a communication loss or timeout this method returns 0 with p_data_out set to
-                // the boxed int 0 rather than an array. The message is passed out instead of being
-                // thrown.
+                // On a communication loss or timeout this method returns 1, as a refused login does,
+                // with p_data_out set to the boxed int 0 rather than an array. The message is passed
+                // out instead of being thrown.
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (System.Exception ex)
             {
@@ -439,7 +435,8 @@ namespace KNmGcxcsBD
             g_valueB = valueB;
 
             // Each call creates a new channel and therefore a new server session. The channel that
-            // was in this field before is not closed here.
+            // was in this field before is aborted, as it may already have lost its connection.
+            if (com != null) ((System.ServiceModel.IClientChannel)com).Abort();
             com = (new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmGcxcsWCF>(valueA, valueB)).Channel;
         }
 
@@ -596,8 +593,8 @@ namespace KNmGcxcsBD
         }
 
         /// <summary>
-        /// Only this method and the Midas calls above it retry after a communication loss or
-        /// timeout.
+        /// Only this method and the Midas calls above it reconnect after a communication loss or
+        /// timeout. The SQL is not sent again, because the server may already have run it.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out Object pDataOUT, out String pStError)
         {
@@ -617,35 +614,19 @@ namespace KNmGcxcsBD
             {
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException)
+            catch (System.ServiceModel.CommunicationException ex)
             {
                 InicializaServer();
 
-                // The input is cast again from pDataIN because the variables from the try block
-                // are out of scope here. The same request is sent on the new channel.
-                object[] lisDataIn = (object[])pDataIN;
-
-                object[] lisDataOUT;
-
-                int res = com.EjecutarSQL(lisDataIn, out lisDataOUT, out pStError);
-
-                pDataOUT = lisDataOUT;
-
-                return res;
+                // The server may already have run the SQL before the loss, so it is not sent again
+                // on the new channel.
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
                 InicializaServer();
 
-                object[] lisDataIn = (object[])pDataIN;
-
-                object[] lisDataOUT;
-
-                int res = com.EjecutarSQL(lisDataIn, out lisDataOUT, out pStError);
-
-                pDataOUT = lisDataOUT;
-
-                return res;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

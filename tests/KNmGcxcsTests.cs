@@ -148,7 +148,12 @@ namespace KNmGcxcsBD.Tests
             Assert.Equal("row1", server.AS_GetRecords("Restarted", -1, out recsOut, 0, "", ref param, ref ownerData));
             Assert.Equal("", param);
 
+            // Updates and SQL that may already have reached the server are not sent again, but the
+            // channel is rebuilt and logged in for the next call.
             RestartHost();
+            Assert.Equal("System.TimeoutException" + Inactivity, Assert.Throws<COMException>(() => server.AS_ApplyUpdates("Restarted", "row2", 0, out errorCount, ref ownerData)).Message);
+            RestartHost();
+            Assert.Equal("System.TimeoutException  " + Inactivity, Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error)).Message);
             Assert.Equal(0, server.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
             Assert.Equal(new object[] { "ana ran: SELECT 1" }, (object[])dataOut);
         }
@@ -165,7 +170,7 @@ namespace KNmGcxcsBD.Tests
             Assert.Equal("System.TimeoutException" + Inactivity, Assert.Throws<COMException>(() => execute.AS_Execute("P", "DELETE", ref param, ref ownerData)).Message);
             Assert.Equal("System.TimeoutException  " + Inactivity, Assert.Throws<COMException>(() => fecha.BuscarFechaServidor()).Message);
 
-            Assert.Equal(0, login.ProgramLogin(new object[] { "ana", "secret" }, out dataOut, out error));
+            Assert.Equal(1, login.ProgramLogin(new object[] { "ana", "secret" }, out dataOut, out error));
             Assert.Equal(0, dataOut);
             Assert.NotEmpty(error);
         }
