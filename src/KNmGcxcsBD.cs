@@ -10,7 +10,7 @@ namespace KNmGcxcsBD
     [System.Runtime.InteropServices.GuidAttribute("DDDD9030-2285-4106-9C0A-3606D5BB197A")]
     public interface IAppServerBridge
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out Object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -49,8 +49,8 @@ namespace KNmGcxcsBD
         /// Connection arguments stored by Set_Appserver, so InicializaServer can rebuild the
         /// channel.
         /// </summary>
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
         /// <summary>
         /// Inactivity text sent to the client when a call hits a communication loss or timeout and
@@ -66,7 +66,7 @@ namespace KNmGcxcsBD
         /// </summary>
         void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
 
             // Throws when the login returns 1, using the server's error text, or the message of a
             // communication loss or timeout during this login.
@@ -429,15 +429,15 @@ namespace KNmGcxcsBD
 
         #region IAppServerBridge Members
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
 
             // Each call creates a new channel and therefore a new server session. The channel that
             // was in this field before is aborted, as it may already have lost its connection.
             if (com != null) ((System.ServiceModel.IClientChannel)com).Abort();
-            com = (new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmGcxcsWCF>(valueA, valueB)).Channel;
+            com = (new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmGcxcsWCF>(host, port)).Channel;
         }
 
         /// <summary>
