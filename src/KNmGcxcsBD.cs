@@ -92,8 +92,7 @@ namespace KNmGcxcsBD
                 // FaultException derives from CommunicationException, so this handler has to stay
                 // ahead of it. Otherwise a server fault would trigger a reconnect and a second
                 // ApplyUpdates instead of being reported.
-                System.Runtime.InteropServices.COMException excp = new System.Runtime.InteropServices.COMException(ex.Message);
-                throw excp;
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
             catch (System.ServiceModel.CommunicationException ce)
             {
@@ -113,8 +112,7 @@ namespace KNmGcxcsBD
             }
             catch (Exception ex)
             {
-                System.Runtime.InteropServices.COMException excp = new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
-                throw excp;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
             }
 
         }
@@ -169,8 +167,7 @@ namespace KNmGcxcsBD
             }
             catch (System.Exception ex)
             {
-                System.Runtime.InteropServices.COMException excp = new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
-                throw excp;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
             }
 
 
@@ -218,8 +215,7 @@ namespace KNmGcxcsBD
             }
             catch (Exception ex)
             {
-                System.Runtime.InteropServices.COMException excp = new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
-                throw excp;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
             }
 
         }
@@ -246,8 +242,7 @@ namespace KNmGcxcsBD
             }
             catch (Exception ex)
             {
-                System.Runtime.InteropServices.COMException excp = new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
-                throw excp;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
             }
         }
 
@@ -273,8 +268,7 @@ namespace KNmGcxcsBD
             }
             catch (Exception ex)
             {
-                System.Runtime.InteropServices.COMException excp = new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
-                throw excp;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
             }
         }
 
@@ -300,8 +294,7 @@ namespace KNmGcxcsBD
             }
             catch (Exception ex)
             {
-                System.Runtime.InteropServices.COMException excp = new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
-                throw excp;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
             }
         }
 
@@ -329,8 +322,7 @@ namespace KNmGcxcsBD
             }
             catch (Exception ex)
             {
-                System.Runtime.InteropServices.COMException excp = new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
-                throw excp;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
             }
         }
 
@@ -476,8 +468,7 @@ namespace KNmGcxcsBD
             }
             catch (Exception ex)
             {
-                System.Runtime.InteropServices.COMException excp = new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + ex.Message);
-                throw excp;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + ex.Message);
             }
         }
 
@@ -501,8 +492,7 @@ namespace KNmGcxcsBD
             }
             catch (Exception ex)
             {
-                System.Runtime.InteropServices.COMException excp = new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + ex.Message);
-                throw excp;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + ex.Message);
             }
         }
 
@@ -533,8 +523,7 @@ namespace KNmGcxcsBD
             }
             catch (Exception ex)
             {
-                System.Runtime.InteropServices.COMException excp = new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + ex.Message);
-                throw excp;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + ex.Message);
             }
         }
 
